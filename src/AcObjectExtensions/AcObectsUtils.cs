@@ -1,0 +1,47 @@
+using System;
+using System.Windows.Forms;
+
+using Teigha.DatabaseServices;
+using Teigha.Geometry;
+
+namespace AcObjectExtensions
+{
+    /// <summary>
+    /// Symbol table names used as keys when looking up drawing tables.
+    /// </summary>
+    public struct AcTableNames
+    {
+        public const string Layer = "LAYER";
+        public const string Block = "BLOCK";
+        public const string Style = "STYLE";
+        public const string LTyp = "LTYP";
+        public const string Appid = "APPID";
+        public const string DimStyle = "DIMSTYLE";
+        public const string ViewPort = "VIEWPORT";
+        public const string View = "VIEW";
+        public const string Ucs = "UCS";
+    }
+
+    /// <summary>
+    /// Group codes used when reading or writing Lisp-style data in XRecords; the short base type
+    /// matches the group code type.
+    /// </summary>
+    public enum LispDataTypeXRecord : short
+    {
+        T_atom = 5021,
+        Nil = 5019,
+        ListBegin = 5016,
+        ListEnd = 5017,
+        DottedPair = 5018,
+        Int16 = 5003,
+        Text = 1000,
+        Double = 1040,
+        Int32 = 1070,
+        ObjetcId = 1005,
+        Point2D = 1010,
+        Point3D = 1011,
+        LayerName = 1003,
+        String = 1
+    }
+
+}

@@ -1,0 +1,383 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+using Bricscad.ApplicationServices;
+using Bricscad.Runtime;
+using Bricscad.EditorInput;
+
+using Teigha.DatabaseServices;
+using Teigha.Geometry;
+
+using AcObjectExtensions;
+using BcLineBreak.ToolMain;
+
+namespace BcLineBreak
+{
+    /// <summary>
+    /// Command class for the line-break tool; the prompts, editor and database come from
+    /// mInitialize, set up by _myInit before each run.
+    /// </summary>
+    class Tool : acMain.acMain
+    {
+        internal static Properties.Settings _Settings;
+
+        /// <summary>
+        /// With _onlyVertical only crossings whose gap runs along the Y axis are cut; otherwise
+        /// every crossing is cut. Output is never drawn as an arc, since _asArc is passed as false.
+        /// </summary>
+        public static void RunLineBreakUser(bool _onlyVertical)
+        {
+            _Settings = Properties.Settings.Default;
+            acMain.acMain._myInit();
+
+            bool _asArc = false;
+            bool _vertical = false;
+            bool _horizontal = true;
+            if (_onlyVertical)
+            {
+                _vertical = true;
+                _horizontal = false;
+            }
+            else
+            {
+                _vertical = true;
+                _horizontal = true;
+            }
+
+            WorkLineBreak(_vertical, _horizontal, _asArc);
+        }
+
+        public static void WorkLineBreak(bool _onVertical, bool _onHorizontal, bool _asArc)
+        {
+
+            _Settings = Properties.Settings.Default;
+            acMain.acMain._myInit();
+
+            // The last saved width is offered as the default, so pressing Enter reuses it.
+            double _DefaultBreakDist = _Settings.Breite;
+
+            PromptDoubleOptions _optBreakDist = new PromptDoubleOptions("\nBreite der Bruchstelle: ");
+            _optBreakDist.DefaultValue = _DefaultBreakDist;
+            _optBreakDist.AllowNegative = false;
+            // Negative and zero widths are rejected, so the gap always has positive length.
+            _optBreakDist.AllowZero = false;
+            _optBreakDist.UseDefaultValue = true;
+
+            PromptDoubleResult _resBreakDist = mInitialize._ed.GetDouble(_optBreakDist);
+
+            // Cancel or any other non-OK result ends the command before the setting is saved.
+            if (_resBreakDist.Status != PromptStatus.OK) return;
+
+            _DefaultBreakDist = _resBreakDist.Value;
+
+            // The width is stored in the user settings before any geometry changes, so it persists
+            // even if the break itself fails.
+            _Settings.Breite = _DefaultBreakDist;
+            _Settings.Save();
+
+            WorkLineBreak(_onVertical, _onHorizontal, _asArc, _DefaultBreakDist);
+
+        }
+
+        /// <summary>
+        /// Two transactions are used: the first only selects and is never committed, the second
+        /// edits the drawing and commits once at the end.
+        /// </summary>
+        private static void WorkLineBreak(bool _onVertical, bool _onHorizontal, bool _asArc, double _BreakDist)
+        {
+            ObjectIdCollection _RasterIds = new ObjectIdCollection();
+
+            ObjectId _polyId = ObjectId.Null;
+
+            using (Transaction _tr = mInitialize._db.TransactionManager.StartTransaction())
+            {
+                BlockTableRecord _currentSpace = mInitialize._db.dtGetCurrentSpace(_tr);
+
+                PromptEntityResult _resPLselect = mInitialize._ed.dtEntsel("\nRaster-Linie, an der aufgebrochen werden soll, wählen: ", typeof(Polyline));
+
+                // Leaving without commit discards the read-only first transaction.
+                if (_resPLselect.Status != PromptStatus.OK) return;
+
+                _polyId = _resPLselect.ObjectId;
+
+                Curve _polyRaster = (Curve)_tr.GetObject(_polyId, OpenMode.ForRead);
+
+                PromptSelectionResult _resCross = SelectObjectsOnCurve(_polyRaster, _tr, mInitialize._ed, "*POLYLINE,LINE,CIRCLE,ARC", null);
+
+                _RasterIds = _resCross.dtToObjectIdCollection();
+                if (_RasterIds.Count > 0)
+                {
+                    // The picked crossing line lies on its own fence, so it is removed to stop it
+                    // being cut against itself.
+                    if (_RasterIds.Contains(_polyId))
+                        _RasterIds.Remove(_polyId);
+                }
+            }
+
+            using (Transaction _tr1 = mInitialize._db.TransactionManager.StartTransaction())
+            {
+                BlockTableRecord _currentSpace1 = mInitialize._db.dtGetCurrentSpace(_tr1);
+
+                ObjectIdCollection _Rasterkurven = new ObjectIdCollection();
+                // The crossing line is the only curve every other curve is checked against.
+                _Rasterkurven.Add(_polyId);
+
+                foreach (ObjectId _id in _RasterIds)
+                {
+                    List<Curve> _resultCurves = new List<Curve>();
+
+                    Curve _curveRecord = (Curve)_tr1.GetObject(_id, OpenMode.ForRead);
+
+                    bool _changed = false;
+                    Point3dCollection _breakPositions = new Point3dCollection();
+                    Dictionary<double, Point3d> _breakDistPositions = new Dictionary<double, Point3d>();
+
+                    foreach (ObjectId _id2 in _Rasterkurven)
+                    {
+                        Curve _raster = (Curve)_tr1.GetObject(_id2, OpenMode.ForRead);
+
+                        Point3dCollection _inSecPt = new Point3dCollection();
+
+                        // Only points lying on both curves count; extensions are ignored.
+                        _curveRecord.IntersectWith(_raster, Intersect.OnBothOperands, _inSecPt, 0, 0);
+
+                        Dictionary<double, Point3d> _paraDistPos = new Dictionary<double, Point3d>();
+                        List<double> _distances = new List<double>();
+
+                        foreach (Point3d _pos in _inSecPt)
+                        {
+                            _curveRecord.GetClosestPointTo(_pos, false);
+                            double initialDistance = _curveRecord.GetDistAtPoint(_pos);
+                            _distances.Add(initialDistance);
+                            // Distances along the curve are used as keys, so two intersection
+                            // points at the same distance throw on Add.
+                            _paraDistPos.Add(initialDistance, _pos);
+                        }
+                        // Sorting gives break points in order along the curve, which the later
+                        // split needs.
+                        _distances.Sort();
+
+                        Dictionary<double, Point3d> _paraDistPos2 = new Dictionary<double, Point3d>();
+                        foreach (double dist in _distances)
+                        {
+                            _paraDistPos2.Add(dist, _paraDistPos[dist]);
+                        }
+
+                        foreach (KeyValuePair<double, Point3d> kvp in _paraDistPos2)
+                        {
+                            double _dist1 = kvp.Key + _BreakDist / 2;
+                            double _dist2 = kvp.Key - _BreakDist / 2;
+
+                            // A crossing is skipped when the half gap would run past either end,
+                            // e.g. width 10 at distance 3 gives 3 - 5 = -2 and no cut.
+                            if (_dist1 < _curveRecord.GetDistanceAtParameter(_curveRecord.EndParam) && _dist2 > 0)
+                            {
+                                Point3d _bp1 = _curveRecord.GetPointAtDist(_dist2);
+                                Point3d _bp2 = _curveRecord.GetPointAtDist(_dist1);
+
+                                // Direction of the gap across the crossing; the axis tests below
+                                // compare it exactly, so a slightly slanted gap does not match.
+                                Vector3d _v1 = _bp1.GetVectorTo(_bp2).GetNormal();
+                                if (_onVertical == true)
+                                {
+                                    if (_onHorizontal == true)
+                                    {
+                                        // When both flags are set every crossing is cut; the later
+                                        // checks then add nothing new because the key already
+                                        // exists.
+                                        if (!_breakDistPositions.ContainsKey(kvp.Key))
+                                        {
+                                            _breakDistPositions.Add(kvp.Key, kvp.Value);
+                                            _breakPositions.Add(_bp1);
+                                            _breakPositions.Add(_bp2);
+                                        }
+                                    }
+                                }
+                                if (_onVertical == true)
+                                {
+                                    if (_v1 == Vector3d.YAxis || _v1 == Vector3d.YAxis.Negate())
+                                    {
+                                        if (!_breakDistPositions.ContainsKey(kvp.Key))
+                                        {
+                                            _breakDistPositions.Add(kvp.Key, kvp.Value);
+                                            _breakPositions.Add(_bp1);
+                                            _breakPositions.Add(_bp2);
+                                        }
+                                    }
+                                }
+                                if (_onHorizontal == true)
+                                {
+                                    if (_v1 == Vector3d.XAxis || _v1 == Vector3d.XAxis.Negate())
+                                    {
+                                        if (!_breakDistPositions.ContainsKey(kvp.Key))
+                                        {
+                                            _breakDistPositions.Add(kvp.Key, kvp.Value);
+                                            _breakPositions.Add(_bp1);
+                                            _breakPositions.Add(_bp2);
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+
+                    if (_breakPositions.Count > 0)
+                    {
+                        Teigha.Geometry.Plane _pl = new Plane(new Point3d(0, 0, 0), Vector3d.ZAxis);
+
+                        // The curve is cut at both ends of every gap, so each gap becomes its own
+                        // short piece.
+                        DBObjectCollection _splitCurves = _curveRecord.GetSplitCurves(_breakPositions);
+                        DBObjectCollection _keep = new DBObjectCollection();
+
+                        foreach (DBObject _dbCurveRec in _splitCurves)
+                        {
+                            Curve _curve = (Curve)_dbCurveRec;
+
+                            bool _removeCurve = false;
+                            foreach (KeyValuePair<double, Point3d> kvp in _breakDistPositions)
+                            {
+                                Point3d _closestPt = _curve.GetClosestPointTo(kvp.Value, false);
+
+                                // A piece that passes through a crossing point lies inside a gap
+                                // and is thrown away; the others are kept.
+                                if (_closestPt.dtIsEqualTo(kvp.Value, 5e-05))
+                                {
+                                    _removeCurve = true;
+                                    Point3d _boPoint = kvp.Value;
+                                    break;
+                                }
+                            }
+                            if (_removeCurve)
+                            {
+                                _dbCurveRec.Dispose();
+                            }
+                            else
+                            {
+                                _keep.Add(_curve);
+                                _changed = true;
+                                // Kept pieces are new objects and must be added to the current
+                                // space before the commit.
+                                _currentSpace1.dtAppendEntity(_tr1, _curve);
+                                _resultCurves.Add(_curve);
+                            }
+                        }
+                    }
+                    // The source curve is erased only when at least one piece replaced it, so a
+                    // curve with no valid crossing stays untouched.
+                    if (_changed)
+                    {
+                        _curveRecord.Erase(true);
+                    }
+
+                    foreach (Curve _cur in _resultCurves)
+                    {
+                        Point3d _StartPoint = _cur.StartPoint;
+                        Vector3d _normVector = _cur.GetSecondDerivative(0);
+                        Point3d _newP = _StartPoint + _normVector.GetNormal().MultiplyBy(_BreakDist);
+                        // This cast holds only for Polyline pieces; the selection also allows
+                        // lines, circles and arcs.
+                        Polyline _poly = (Polyline)_cur;
+                        _poly.AddVertexAt(0, _newP.dtToPoint2d(), 0, 0, 0);
+
+                    }
+                }
+                _tr1.Commit();
+            }
+        }
+
+        /// <summary>
+        /// Builds a fence from the curve's points at whole parameter values and selects the given
+        /// object types crossing it.
+        /// </summary>
+        private static PromptSelectionResult SelectObjectsOnCurve(Curve _cc, Transaction _tr, Editor _ed, string _DXFObjectTypName, TypedValue[] _AddFilter)
+        {
+            //Windowbereich 
+
+            double _xMin = double.MaxValue;
+            double _xMax = double.MinValue;
+            double _yMin = double.MaxValue;
+            double _yMax = double.MinValue;
+
+            Point3dCollection _fpc = new Point3dCollection();
+
+            double _startPara = _cc.StartParam;
+            double _endPara = _cc.EndParam;
+
+            // Only integer parameters are sampled, so for a polyline these are its vertices; the
+            // start is rounded toward zero.
+            for (int _p0 = (int)_startPara; _p0 <= (int)_endPara; _p0++)
+            {
+                Point3d _p1 = _cc.GetPointAtParameter(_p0);
+
+                if (_fpc.Count > 0)
+                {
+                    Point3d _p2 = _fpc[_fpc.Count - 1];
+                    // Consecutive points within 5e-05 are skipped so the fence has no zero-length
+                    // segments.
+                    if(!_p1.dtIsEqualTo(_p2, 5e-05)) 
+                    {
+                        _fpc.Add(_p1);
+
+                        if (_xMin > _p1.X)
+                            _xMin = _p1.X;
+
+                        if (_xMax < _p1.X)
+                            _xMax = _p1.X;
+
+                        if (_yMin > _p1.Y)
+                            _yMin = _p1.Y;
+
+                        if (_yMax < _p1.Y)
+                            _yMax = _p1.Y;
+                    }
+                }
+                else
+                {
+                    _fpc.Add(_p1);
+
+                    if (_xMin > _p1.X)
+                        _xMin = _p1.X;
+
+                    if (_xMax < _p1.X)
+                        _xMax = _p1.X;
+
+                    if (_yMin > _p1.Y)
+                        _yMin = _p1.Y;
+
+                    if (_yMax < _p1.Y)
+                        _yMax = _p1.Y;
+                }
+            }
+
+            // The view is zoomed to the fence extents first, since fence selection finds only what
+            // is visible on screen.
+            _ed.dtZoomWindows(new Point3d(_xMin - 0, _yMin - 0, 0), new Point3d( _xMax + 0 , _yMax + 0, 0));
+
+
+            TypedValue[] _TypVal = new TypedValue[1];
+
+            if (_AddFilter != null)
+            {
+                _TypVal = new TypedValue[_AddFilter.Length + 1];
+                _TypVal[0] = new TypedValue((int)DxfCode.Start, _DXFObjectTypName);
+
+                foreach (TypedValue _FilterStrings in _AddFilter)
+                {
+                    _TypVal[_TypVal.Length] = _FilterStrings;
+                }
+                
+            }
+            else
+            {
+                _TypVal[0] = new TypedValue((int)DxfCode.Start, _DXFObjectTypName);
+            }
+
+            SelectionFilter _selectionFilter = new SelectionFilter(_TypVal);
+
+            PromptSelectionResult _selResult = _ed.SelectFence(_fpc, _selectionFilter);
+            return _selResult;
+        }
+    }
+}
