@@ -1,6 +1,8 @@
 using System;
 using System.Windows.Forms;
 
+using Bricscad.EditorInput;
+
 using Teigha.DatabaseServices;
 using Teigha.Geometry;
 
@@ -44,4 +46,70 @@ namespace AcObjectExtensions
         String = 1
     }
 
+    /// <summary>
+    /// Extension methods for the drawing, the editor and the geometry types.
+    /// </summary>
+    public static class AcObjectsUtils
+    {
+        /// <summary>
+        /// The current space of the drawing, opened for write.
+        /// </summary>
+        public static BlockTableRecord dtGetCurrentSpace(this Database _db, Transaction _tr)
+        {
+            return (BlockTableRecord)_tr.GetObject(_db.CurrentSpaceId, OpenMode.ForWrite);
+        }
+
+        /// <summary>
+        /// Lets the user pick one entity of the given type.
+        /// </summary>
+        public static PromptEntityResult dtEntsel(this Editor _ed, string _message, Type _type)
+        {
+            PromptEntityOptions _opt = new PromptEntityOptions(_message);
+            _opt.SetRejectMessage("\n" + _type.Name + " wählen.");
+            _opt.AddAllowedClass(_type, true);
+            return _ed.GetEntity(_opt);
+        }
+
+        /// <summary>
+        /// The selected objects; empty when nothing was selected.
+        /// </summary>
+        public static ObjectIdCollection dtToObjectIdCollection(this PromptSelectionResult _res)
+        {
+            if (_res.Status != PromptStatus.OK)
+                return new ObjectIdCollection();
+            return new ObjectIdCollection(_res.Value.GetObjectIds());
+        }
+
+        public static bool dtIsEqualTo(this Point3d _p1, Point3d _p2, double _tolerance)
+        {
+            return _p1.DistanceTo(_p2) <= _tolerance;
+        }
+
+        public static Point2d dtToPoint2d(this Point3d _p)
+        {
+            return new Point2d(_p.X, _p.Y);
+        }
+
+        /// <summary>
+        /// Appends the entity to the block and adds it to the transaction.
+        /// </summary>
+        public static ObjectId dtAppendEntity(this BlockTableRecord _btr, Transaction _tr, Entity _ent)
+        {
+            ObjectId _id = _btr.AppendEntity(_ent);
+            _tr.AddNewlyCreatedDBObject(_ent, true);
+            return _id;
+        }
+
+        /// <summary>
+        /// Sets the current view to the window between the two points.
+        /// </summary>
+        public static void dtZoomWindows(this Editor _ed, Point3d _min, Point3d _max)
+        {
+            ViewTableRecord _view = _ed.GetCurrentView();
+            _view.CenterPoint = new Point2d((_min.X + _max.X) / 2, (_min.Y + _max.Y) / 2);
+            _view.Width = _max.X - _min.X;
+            _view.Height = _max.Y - _min.Y;
+            _ed.SetCurrentView(_view);
+        }
+    }
 }
