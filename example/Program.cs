@@ -12,7 +12,7 @@ using Bricscad.Runtime;
 using Teigha.DatabaseServices;
 using Teigha.Geometry;
 
-static class Program
+public static class Program
 {
     static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;
 
@@ -25,9 +25,7 @@ static class Program
             BlockTableRecord space = (BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite);
             foreach (string line in File.ReadAllLines(args[0]).Where(l => l.Trim() != ""))
             {
-                Polyline polyline = new Polyline();
-                foreach (string[] xy in line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(',')))
-                    polyline.AddVertexAt(polyline.NumberOfVertices, new Point2d(double.Parse(xy[0], Invariant), double.Parse(xy[1], Invariant)), 0, 0, 0);
+                Polyline polyline = ParsePolyline(line);
                 space.AppendEntity(polyline);
                 tr.AddNewlyCreatedDBObject(polyline, true);
             }
@@ -59,11 +57,23 @@ static class Program
             Console.WriteLine();
             using (Transaction tr = db.TransactionManager.StartTransaction())
                 foreach (ObjectId id in (BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForRead))
-                {
-                    Curve curve = (Curve)tr.GetObject(id, OpenMode.ForRead);
-                    Console.WriteLine(string.Join(" ", Enumerable.Range(0, (int)curve.EndParam + 1).Select(i => curve.GetPointAtParameter(i))
-                        .Select(p => p.X.ToString("0.###", Invariant) + "," + p.Y.ToString("0.###", Invariant))));
-                }
+                    Console.WriteLine(Format((Curve)tr.GetObject(id, OpenMode.ForRead)));
         }
+    }
+
+    // A polyline from "x,y x,y ...".
+    public static Polyline ParsePolyline(string line)
+    {
+        Polyline polyline = new Polyline();
+        foreach (string[] xy in line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(',')))
+            polyline.AddVertexAt(polyline.NumberOfVertices, new Point2d(double.Parse(xy[0], Invariant), double.Parse(xy[1], Invariant)), 0, 0, 0);
+        return polyline;
+    }
+
+    // The curve's points at whole parameters, as "x,y x,y ...".
+    public static string Format(Curve curve)
+    {
+        return string.Join(" ", Enumerable.Range(0, (int)curve.EndParam + 1).Select(i => curve.GetPointAtParameter(i))
+            .Select(p => p.X.ToString("0.###", Invariant) + "," + p.Y.ToString("0.###", Invariant)));
     }
 }

@@ -160,16 +160,18 @@ namespace Bricscad.EditorInput
             Polyline fenceLine = new Polyline();
             foreach (Point3d point in fence)
                 fenceLine.AddVertexAt(fenceLine.NumberOfVertices, new Point2d(point.X, point.Y), 0, 0, 0);
-            ObjectId[] ids = CurrentSpace().Where(c => filter.Values.Where(v => v.TypeCode == (short)DxfCode.Start)
-                    .All(v => ((string)v.Value).Split(',').Any(name => Regex.IsMatch(c.DxfName, "^" + Regex.Escape(name.Trim()).Replace("\\*", ".*") + "$", RegexOptions.IgnoreCase))))
-                .Where(c =>
-                {
-                    Point3dCollection crossings = new Point3dCollection();
-                    c.IntersectWith(fenceLine, Intersect.OnBothOperands, crossings, 0, 0);
-                    return crossings.Count > 0;
-                })
-                .Select(c => c.ObjectId).ToArray();
+            ObjectId[] ids = CurrentSpace().Where(c => Matches(c, filter) && Crosses(c, fenceLine)).Select(c => c.ObjectId).ToArray();
             return new PromptSelectionResult(ids.Length > 0 ? PromptStatus.OK : PromptStatus.Error, new SelectionSet(ids));
+        }
+
+        static bool Matches(Entity entity, SelectionFilter filter) => filter.Values.Where(v => v.TypeCode == (short)DxfCode.Start)
+            .All(v => ((string)v.Value).Split(',').Any(name => Regex.IsMatch(entity.DxfName, "^" + Regex.Escape(name.Trim()).Replace("\\*", ".*") + "$", RegexOptions.IgnoreCase)));
+
+        static bool Crosses(Curve curve, Polyline fenceLine)
+        {
+            Point3dCollection crossings = new Point3dCollection();
+            curve.IntersectWith(fenceLine, Intersect.OnBothOperands, crossings, 0, 0);
+            return crossings.Count > 0;
         }
     }
 }

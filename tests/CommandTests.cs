@@ -1,12 +1,10 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using Microsoft.Win32;
 using Bricscad.ApplicationServices;
 using Teigha.DatabaseServices;
-using Teigha.Geometry;
 using Xunit;
 
 namespace BcLineBreak.Tests
@@ -31,9 +29,7 @@ namespace BcLineBreak.Tests
                     tr.GetObject(id, OpenMode.ForWrite).Erase(true);
                 foreach (string line in drawing)
                 {
-                    Polyline polyline = new Polyline();
-                    foreach (string[] xy in line.Split(' ').Select(p => p.Split(',')))
-                        polyline.AddVertexAt(polyline.NumberOfVertices, new Point2d(double.Parse(xy[0]), double.Parse(xy[1])), 0, 0, 0);
+                    Polyline polyline = Program.ParsePolyline(line);
                     space.AppendEntity(polyline);
                     tr.AddNewlyCreatedDBObject(polyline, true);
                 }
@@ -42,10 +38,7 @@ namespace BcLineBreak.Tests
             Console.SetIn(new StringReader(answers));
             command();
             using (Transaction tr = db.TransactionManager.StartTransaction())
-                return ((BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForRead)).Select(id => (Curve)tr.GetObject(id, OpenMode.ForRead))
-                    .Select(c => string.Join(" ", Enumerable.Range(0, (int)c.EndParam + 1).Select(i => c.GetPointAtParameter(i))
-                        .Select(p => p.X.ToString("0.###", CultureInfo.InvariantCulture) + "," + p.Y.ToString("0.###", CultureInfo.InvariantCulture))))
-                    .ToArray();
+                return ((BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForRead)).Select(id => Program.Format((Curve)tr.GetObject(id, OpenMode.ForRead))).ToArray();
         }
 
         // Each kept piece starts with its start point twice: Tool adds a vertex at the start point moved
