@@ -32,7 +32,11 @@ namespace Teigha.DatabaseServices
         public int NumberOfVertices => vertices.Count;
 
         // Bulge and widths are not kept.
-        public void AddVertexAt(int index, Point2d point, double bulge, double startWidth, double endWidth) => vertices.Insert(index, point);
+        public void AddVertexAt(int index, Point2d point, double bulge, double startWidth, double endWidth)
+        {
+            AssertWriteEnabled();
+            vertices.Insert(index, point);
+        }
 
         public override double StartParam => 0;
         public override double EndParam => vertices.Count - 1;

@@ -1,5 +1,6 @@
 // Stand-in for the CAD program's Teigha.DatabaseServices: one drawing held in memory, whose
 // transactions change the objects in place (a transaction ended without Commit undoes nothing).
+// An object is changed only while open for write: new, or opened so in a transaction not yet ended.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -40,7 +41,15 @@ namespace Teigha.DatabaseServices
 
         public bool IsErased { get; private set; }
 
-        public void Erase(bool erasing) { IsErased = erasing; }
+        public bool IsWriteEnabled { get; internal set; } = true;
+
+        public void Erase(bool erasing) { AssertWriteEnabled(); IsErased = erasing; }
+
+        internal void AssertWriteEnabled()
+        {
+            if (!IsWriteEnabled)
+                throw new InvalidOperationException("eNotOpenForWrite");
+        }
 
         public void Dispose() { }
     }
@@ -56,6 +65,7 @@ namespace Teigha.DatabaseServices
 
         public ObjectId AppendEntity(Entity entity)
         {
+            AssertWriteEnabled();
             entities.Add(entity);
             return entity.ObjectId;
         }
@@ -89,13 +99,22 @@ namespace Teigha.DatabaseServices
 
     public class Transaction : IDisposable
     {
-        public DBObject GetObject(ObjectId id, OpenMode mode) => id.Object;
+        readonly List<DBObject> opened = new List<DBObject>();
 
-        public void AddNewlyCreatedDBObject(DBObject obj, bool add) { }
+        public DBObject GetObject(ObjectId id, OpenMode mode)
+        {
+            if (mode == OpenMode.ForWrite)
+                id.Object.IsWriteEnabled = true;
+            opened.Add(id.Object);
+            return id.Object;
+        }
+
+        public void AddNewlyCreatedDBObject(DBObject obj, bool add) => opened.Add(obj);
 
         public void Commit() { }
 
-        public void Dispose() { }
+        // The objects it opened or added are closed.
+        public void Dispose() => opened.ForEach(obj => obj.IsWriteEnabled = false);
     }
 
     public struct TypedValue

@@ -36,6 +36,8 @@ namespace Teigha.Geometry
 
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
 
+        public bool IsZeroLength() => Length == 0;
+
         public Vector3d Negate() => MultiplyBy(-1);
 
         public Vector3d MultiplyBy(double factor) => new Vector3d(X * factor, Y * factor, Z * factor);

@@ -41,26 +41,24 @@ namespace BcLineBreak.Tests
                 return ((BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForRead)).Select(id => Program.Format((Curve)tr.GetObject(id, OpenMode.ForRead))).ToArray();
         }
 
-        // Each kept piece starts with its start point twice: Tool adds a vertex at the start point moved
-        // along the second derivative, which is zero on a straight piece.
         [Fact]
         public void BreakCutsEveryCrossingWhereTheGapFits()
         {
-            Assert.Equivalent(new[] { Grid, NearEnd, "20,-10 20,-10 20,-2", "20,2 20,2 20,10", "40,-10 40,-10 48.586,-1.414", "51.414,1.414 51.414,1.414 60,10" },
+            Assert.Equivalent(new[] { Grid, NearEnd, "20,-10 20,-2", "20,2 20,10", "40,-10 48.586,-1.414", "51.414,1.414 60,10" },
                 Run(plugin.LineBreak, "4\n" + Pick, Grid, Vertical, Slanted, NearEnd), true);
         }
 
         [Fact]
         public void BreakVerticalCutsOnlyVerticalCrossings()
         {
-            Assert.Equivalent(new[] { Grid, Slanted, NearEnd, "20,-10 20,-10 20,-2", "20,2 20,2 20,10" },
+            Assert.Equivalent(new[] { Grid, Slanted, NearEnd, "20,-10 20,-2", "20,2 20,10" },
                 Run(plugin.LineBreakVertical, "4\n" + Pick, Grid, Vertical, Slanted, NearEnd), true);
         }
 
         [Fact]
         public void InitializeTakesTheLanguageFromTheProductKey()
         {
-            foreach (string language in new[] { "de:407", "en:409" })
+            foreach (string language in new[] { "en:409", "de:407" })
             {
                 string key = @"Software\CadHost\Test\" + language;
                 Registry.CurrentUser.CreateSubKey(key).Close();
@@ -68,12 +66,16 @@ namespace BcLineBreak.Tests
                 plugin.Initialize();
                 Assert.Equal(language.Substring(0, 2), Thread.CurrentThread.CurrentUICulture.Name);
             }
+            // A product key missing from the registry falls back to English.
+            HostApplicationServices.Current.RegistryProductRootKey = @"Software\CadHost\Test\missing";
+            plugin.Initialize();
+            Assert.Equal("en", Thread.CurrentThread.CurrentUICulture.Name);
         }
 
         [Fact]
         public void WidthPromptRefusesZeroAndNegativeAndReusesTheSavedWidth()
         {
-            string[] cut = { Grid, "20,-10 20,-10 20,-3", "20,3 20,3 20,10" };
+            string[] cut = { Grid, "20,-10 20,-3", "20,3 20,10" };
             Assert.Equivalent(cut, Run(plugin.LineBreak, "0\n-2\n6\n" + Pick, Grid, Vertical), true);
             // Cancel at the width prompt: nothing changes and the saved width stays.
             Assert.Equivalent(new[] { Grid, Vertical }, Run(plugin.LineBreak, "", Grid, Vertical), true);

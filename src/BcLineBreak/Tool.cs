@@ -127,7 +127,7 @@ namespace BcLineBreak
                 {
                     List<Curve> _resultCurves = new List<Curve>();
 
-                    Curve _curveRecord = (Curve)_tr1.GetObject(_id, OpenMode.ForRead);
+                    Curve _curveRecord = (Curve)_tr1.GetObject(_id, OpenMode.ForWrite);
 
                     bool _changed = false;
                     Point3dCollection _breakPositions = new Point3dCollection();
@@ -149,9 +149,10 @@ namespace BcLineBreak
                         {
                             _curveRecord.GetClosestPointTo(_pos, false);
                             double initialDistance = _curveRecord.GetDistAtPoint(_pos);
+                            // Distances along the curve are used as keys, so a point reported twice,
+                            // as at a vertex, is counted once.
+                            if (_paraDistPos.ContainsKey(initialDistance)) continue;
                             _distances.Add(initialDistance);
-                            // Distances along the curve are used as keys, so two intersection
-                            // points at the same distance throw on Add.
                             _paraDistPos.Add(initialDistance, _pos);
                         }
                         // Sorting gives break points in order along the curve, which the later
@@ -273,11 +274,14 @@ namespace BcLineBreak
 
                     foreach (Curve _cur in _resultCurves)
                     {
+                        // Only Polyline pieces take a vertex; pieces of lines, circles and arcs stay
+                        // as they are.
+                        if (!(_cur is Polyline)) continue;
                         Point3d _StartPoint = _cur.StartPoint;
                         Vector3d _normVector = _cur.GetSecondDerivative(0);
+                        // A piece that starts straight has no bend to set a vertex along.
+                        if (_normVector.IsZeroLength()) continue;
                         Point3d _newP = _StartPoint + _normVector.GetNormal().MultiplyBy(_BreakDist);
-                        // This cast holds only for Polyline pieces; the selection also allows
-                        // lines, circles and arcs.
                         Polyline _poly = (Polyline)_cur;
                         _poly.AddVertexAt(0, _newP.dtToPoint2d(), 0, 0, 0);
 

@@ -37,8 +37,8 @@ namespace BcLineBreak.ToolMain
 
             using (rKey)
             {
-                // A key ending in ":407" selects German; every other key falls back to English.
-                if (rKey.Name.EndsWith(":407"))
+                // A key ending in ":407" selects German; every other key, or none, falls back to English.
+                if (rKey != null && rKey.Name.EndsWith(":407"))
                 {
                     // Both resource sets and the UI thread culture are switched together so texts
                     // and messages match.
