@@ -43,7 +43,7 @@ namespace Teigha.Geometry
         public Vector3d MultiplyBy(double factor) => new Vector3d(X * factor, Y * factor, Z * factor);
 
         // A zero vector has no direction and is left as it is.
-        public Vector3d GetNormal() => Length == 0 ? this : MultiplyBy(1 / Length);
+        public Vector3d GetNormal() => IsZeroLength() ? this : MultiplyBy(1 / Length);
 
         // Components are compared exactly.
         public static bool operator ==(Vector3d a, Vector3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
