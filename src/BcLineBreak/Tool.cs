@@ -86,7 +86,7 @@ namespace BcLineBreak
         /// </summary>
         private static void WorkLineBreak(bool _onVertical, bool _onHorizontal, bool _asArc, double _BreakDist)
         {
-            ObjectIdCollection _RasterIds = new ObjectIdCollection();
+            ObjectIdCollection _breakCurveIds = new ObjectIdCollection();
 
             ObjectId _polyId = ObjectId.Null;
 
@@ -105,81 +105,81 @@ namespace BcLineBreak
 
                 PromptSelectionResult _resCross = SelectObjectsOnCurve(_polyRaster, _tr, mInitialize._ed, "*POLYLINE,LINE,CIRCLE,ARC", null);
 
-                _RasterIds = _resCross.dtToObjectIdCollection();
-                if (_RasterIds.Count > 0)
+                _breakCurveIds = _resCross.dtToObjectIdCollection();
+                if (_breakCurveIds.Count > 0)
                 {
                     // The picked crossing line lies on its own fence, so it is removed to stop it
                     // being cut against itself.
-                    if (_RasterIds.Contains(_polyId))
-                        _RasterIds.Remove(_polyId);
+                    if (_breakCurveIds.Contains(_polyId))
+                        _breakCurveIds.Remove(_polyId);
                 }
             }
 
-            using (Transaction _tr1 = mInitialize._db.TransactionManager.StartTransaction())
+            using (Transaction _tr = mInitialize._db.TransactionManager.StartTransaction())
             {
-                BlockTableRecord _currentSpace1 = mInitialize._db.dtGetCurrentSpace(_tr1);
+                BlockTableRecord _currentSpace = mInitialize._db.dtGetCurrentSpace(_tr);
 
                 ObjectIdCollection _Rasterkurven = new ObjectIdCollection();
                 // The crossing line is the only curve every other curve is checked against.
                 _Rasterkurven.Add(_polyId);
 
-                foreach (ObjectId _id in _RasterIds)
+                foreach (ObjectId _id in _breakCurveIds)
                 {
                     List<Curve> _resultCurves = new List<Curve>();
 
-                    Curve _curveRecord = (Curve)_tr1.GetObject(_id, OpenMode.ForWrite);
+                    Curve _curveRecord = (Curve)_tr.GetObject(_id, OpenMode.ForWrite);
 
                     bool _changed = false;
                     Point3dCollection _breakPositions = new Point3dCollection();
                     Dictionary<double, Point3d> _breakDistPositions = new Dictionary<double, Point3d>();
 
-                    foreach (ObjectId _id2 in _Rasterkurven)
+                    foreach (ObjectId _rasterId in _Rasterkurven)
                     {
-                        Curve _raster = (Curve)_tr1.GetObject(_id2, OpenMode.ForRead);
+                        Curve _raster = (Curve)_tr.GetObject(_rasterId, OpenMode.ForRead);
 
-                        Point3dCollection _inSecPt = new Point3dCollection();
+                        Point3dCollection _intersectPoints = new Point3dCollection();
 
                         // Only points lying on both curves count; extensions are ignored.
-                        _curveRecord.IntersectWith(_raster, Intersect.OnBothOperands, _inSecPt, 0, 0);
+                        _curveRecord.IntersectWith(_raster, Intersect.OnBothOperands, _intersectPoints, 0, 0);
 
-                        Dictionary<double, Point3d> _paraDistPos = new Dictionary<double, Point3d>();
+                        Dictionary<double, Point3d> _distPos = new Dictionary<double, Point3d>();
                         List<double> _distances = new List<double>();
 
-                        foreach (Point3d _pos in _inSecPt)
+                        foreach (Point3d _pos in _intersectPoints)
                         {
                             _curveRecord.GetClosestPointTo(_pos, false);
                             double initialDistance = _curveRecord.GetDistAtPoint(_pos);
                             // Distances along the curve are used as keys, so a point reported twice,
                             // as at a vertex, is counted once.
-                            if (_paraDistPos.ContainsKey(initialDistance)) continue;
+                            if (_distPos.ContainsKey(initialDistance)) continue;
                             _distances.Add(initialDistance);
-                            _paraDistPos.Add(initialDistance, _pos);
+                            _distPos.Add(initialDistance, _pos);
                         }
                         // Sorting gives break points in order along the curve, which the later
                         // split needs.
                         _distances.Sort();
 
-                        Dictionary<double, Point3d> _paraDistPos2 = new Dictionary<double, Point3d>();
+                        Dictionary<double, Point3d> _sortedDistPos = new Dictionary<double, Point3d>();
                         foreach (double dist in _distances)
                         {
-                            _paraDistPos2.Add(dist, _paraDistPos[dist]);
+                            _sortedDistPos.Add(dist, _distPos[dist]);
                         }
 
-                        foreach (KeyValuePair<double, Point3d> kvp in _paraDistPos2)
+                        foreach (KeyValuePair<double, Point3d> kvp in _sortedDistPos)
                         {
-                            double _dist1 = kvp.Key + _BreakDist / 2;
-                            double _dist2 = kvp.Key - _BreakDist / 2;
+                            double _gapEndDist = kvp.Key + _BreakDist / 2;
+                            double _gapStartDist = kvp.Key - _BreakDist / 2;
 
                             // A crossing is skipped when the half gap would run past either end,
                             // e.g. width 10 at distance 3 gives 3 - 5 = -2 and no cut.
-                            if (_dist1 < _curveRecord.GetDistanceAtParameter(_curveRecord.EndParam) && _dist2 > 0)
+                            if (_gapEndDist < _curveRecord.GetDistanceAtParameter(_curveRecord.EndParam) && _gapStartDist > 0)
                             {
-                                Point3d _bp1 = _curveRecord.GetPointAtDist(_dist2);
-                                Point3d _bp2 = _curveRecord.GetPointAtDist(_dist1);
+                                Point3d _gapStart = _curveRecord.GetPointAtDist(_gapStartDist);
+                                Point3d _gapEnd = _curveRecord.GetPointAtDist(_gapEndDist);
 
                                 // Direction of the gap across the crossing; the axis tests below
                                 // compare it exactly, so a slightly slanted gap does not match.
-                                Vector3d _v1 = _bp1.GetVectorTo(_bp2).GetNormal();
+                                Vector3d _gapDirection = _gapStart.GetVectorTo(_gapEnd).GetNormal();
                                 if (_onVertical == true)
                                 {
                                     if (_onHorizontal == true)
@@ -190,32 +190,32 @@ namespace BcLineBreak
                                         if (!_breakDistPositions.ContainsKey(kvp.Key))
                                         {
                                             _breakDistPositions.Add(kvp.Key, kvp.Value);
-                                            _breakPositions.Add(_bp1);
-                                            _breakPositions.Add(_bp2);
+                                            _breakPositions.Add(_gapStart);
+                                            _breakPositions.Add(_gapEnd);
                                         }
                                     }
                                 }
                                 if (_onVertical == true)
                                 {
-                                    if (_v1 == Vector3d.YAxis || _v1 == Vector3d.YAxis.Negate())
+                                    if (_gapDirection == Vector3d.YAxis || _gapDirection == Vector3d.YAxis.Negate())
                                     {
                                         if (!_breakDistPositions.ContainsKey(kvp.Key))
                                         {
                                             _breakDistPositions.Add(kvp.Key, kvp.Value);
-                                            _breakPositions.Add(_bp1);
-                                            _breakPositions.Add(_bp2);
+                                            _breakPositions.Add(_gapStart);
+                                            _breakPositions.Add(_gapEnd);
                                         }
                                     }
                                 }
                                 if (_onHorizontal == true)
                                 {
-                                    if (_v1 == Vector3d.XAxis || _v1 == Vector3d.XAxis.Negate())
+                                    if (_gapDirection == Vector3d.XAxis || _gapDirection == Vector3d.XAxis.Negate())
                                     {
                                         if (!_breakDistPositions.ContainsKey(kvp.Key))
                                         {
                                             _breakDistPositions.Add(kvp.Key, kvp.Value);
-                                            _breakPositions.Add(_bp1);
-                                            _breakPositions.Add(_bp2);
+                                            _breakPositions.Add(_gapStart);
+                                            _breakPositions.Add(_gapEnd);
                                         }
                                     }
                                 }
@@ -260,7 +260,7 @@ namespace BcLineBreak
                                 _changed = true;
                                 // Kept pieces are new objects and must be added to the current
                                 // space before the commit.
-                                _currentSpace1.dtAppendEntity(_tr1, _curve);
+                                _currentSpace.dtAppendEntity(_tr, _curve);
                                 _resultCurves.Add(_curve);
                             }
                         }
@@ -287,7 +287,7 @@ namespace BcLineBreak
 
                     }
                 }
-                _tr1.Commit();
+                _tr.Commit();
             }
         }
 
