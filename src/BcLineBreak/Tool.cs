@@ -295,7 +295,7 @@ namespace BcLineBreak
         /// Builds a fence from the curve's points at whole parameter values and selects the given
         /// object types crossing it.
         /// </summary>
-        private static PromptSelectionResult SelectObjectsOnCurve(Curve _cc, Transaction _tr, Editor _ed, string _DXFObjectTypName, TypedValue[] _AddFilter)
+        private static PromptSelectionResult SelectObjectsOnCurve(Curve _curve, Transaction _tr, Editor _ed, string _DXFObjectTypName, TypedValue[] _AddFilter)
         {
             //Windowbereich 
 
@@ -304,83 +304,83 @@ namespace BcLineBreak
             double _yMin = double.MaxValue;
             double _yMax = double.MinValue;
 
-            Point3dCollection _fpc = new Point3dCollection();
+            Point3dCollection _fencePoints = new Point3dCollection();
 
-            double _startPara = _cc.StartParam;
-            double _endPara = _cc.EndParam;
+            double _startPara = _curve.StartParam;
+            double _endPara = _curve.EndParam;
 
             // Only integer parameters are sampled, so for a polyline these are its vertices; the
             // start is rounded toward zero.
-            for (int _p0 = (int)_startPara; _p0 <= (int)_endPara; _p0++)
+            for (int _param = (int)_startPara; _param <= (int)_endPara; _param++)
             {
-                Point3d _p1 = _cc.GetPointAtParameter(_p0);
+                Point3d _point = _curve.GetPointAtParameter(_param);
 
-                if (_fpc.Count > 0)
+                if (_fencePoints.Count > 0)
                 {
-                    Point3d _p2 = _fpc[_fpc.Count - 1];
+                    Point3d _lastPoint = _fencePoints[_fencePoints.Count - 1];
                     // Consecutive points within 5e-05 are skipped so the fence has no zero-length
                     // segments.
-                    if(!_p1.dtIsEqualTo(_p2, 5e-05)) 
+                    if(!_point.dtIsEqualTo(_lastPoint, 5e-05)) 
                     {
-                        _fpc.Add(_p1);
+                        _fencePoints.Add(_point);
 
-                        if (_xMin > _p1.X)
-                            _xMin = _p1.X;
+                        if (_xMin > _point.X)
+                            _xMin = _point.X;
 
-                        if (_xMax < _p1.X)
-                            _xMax = _p1.X;
+                        if (_xMax < _point.X)
+                            _xMax = _point.X;
 
-                        if (_yMin > _p1.Y)
-                            _yMin = _p1.Y;
+                        if (_yMin > _point.Y)
+                            _yMin = _point.Y;
 
-                        if (_yMax < _p1.Y)
-                            _yMax = _p1.Y;
+                        if (_yMax < _point.Y)
+                            _yMax = _point.Y;
                     }
                 }
                 else
                 {
-                    _fpc.Add(_p1);
+                    _fencePoints.Add(_point);
 
-                    if (_xMin > _p1.X)
-                        _xMin = _p1.X;
+                    if (_xMin > _point.X)
+                        _xMin = _point.X;
 
-                    if (_xMax < _p1.X)
-                        _xMax = _p1.X;
+                    if (_xMax < _point.X)
+                        _xMax = _point.X;
 
-                    if (_yMin > _p1.Y)
-                        _yMin = _p1.Y;
+                    if (_yMin > _point.Y)
+                        _yMin = _point.Y;
 
-                    if (_yMax < _p1.Y)
-                        _yMax = _p1.Y;
+                    if (_yMax < _point.Y)
+                        _yMax = _point.Y;
                 }
             }
 
             // The view is zoomed to the fence extents first, since fence selection finds only what
             // is visible on screen.
-            _ed.dtZoomWindows(new Point3d(_xMin - 0, _yMin - 0, 0), new Point3d( _xMax + 0 , _yMax + 0, 0));
+            _ed.dtZoomWindows(new Point3d(_xMin, _yMin, 0), new Point3d(_xMax, _yMax, 0));
 
 
-            TypedValue[] _TypVal = new TypedValue[1];
+            TypedValue[] _filterValues = new TypedValue[1];
 
             if (_AddFilter != null)
             {
-                _TypVal = new TypedValue[_AddFilter.Length + 1];
-                _TypVal[0] = new TypedValue((int)DxfCode.Start, _DXFObjectTypName);
+                _filterValues = new TypedValue[_AddFilter.Length + 1];
+                _filterValues[0] = new TypedValue((int)DxfCode.Start, _DXFObjectTypName);
 
-                foreach (TypedValue _FilterStrings in _AddFilter)
+                foreach (TypedValue _filterValue in _AddFilter)
                 {
-                    _TypVal[_TypVal.Length] = _FilterStrings;
+                    _filterValues[_filterValues.Length] = _filterValue;
                 }
                 
             }
             else
             {
-                _TypVal[0] = new TypedValue((int)DxfCode.Start, _DXFObjectTypName);
+                _filterValues[0] = new TypedValue((int)DxfCode.Start, _DXFObjectTypName);
             }
 
-            SelectionFilter _selectionFilter = new SelectionFilter(_TypVal);
+            SelectionFilter _selectionFilter = new SelectionFilter(_filterValues);
 
-            PromptSelectionResult _selResult = _ed.SelectFence(_fpc, _selectionFilter);
+            PromptSelectionResult _selResult = _ed.SelectFence(_fencePoints, _selectionFilter);
             return _selResult;
         }
     }
