@@ -58,9 +58,4 @@ namespace Teigha.Geometry
     public class Point3dCollection : List<Point3d>
     {
     }
-
-    public class Plane
-    {
-        public Plane(Point3d origin, Vector3d normal) { }
-    }
 }

@@ -225,12 +225,9 @@ namespace BcLineBreak
 
                     if (_breakPositions.Count > 0)
                     {
-                        Teigha.Geometry.Plane _pl = new Plane(new Point3d(0, 0, 0), Vector3d.ZAxis);
-
                         // The curve is cut at both ends of every gap, so each gap becomes its own
                         // short piece.
                         DBObjectCollection _splitCurves = _curveRecord.GetSplitCurves(_breakPositions);
-                        DBObjectCollection _keep = new DBObjectCollection();
 
                         foreach (DBObject _dbCurveRec in _splitCurves)
                         {
@@ -246,7 +243,6 @@ namespace BcLineBreak
                                 if (_closestPt.dtIsEqualTo(kvp.Value, 5e-05))
                                 {
                                     _removeCurve = true;
-                                    Point3d _boPoint = kvp.Value;
                                     break;
                                 }
                             }
@@ -256,7 +252,6 @@ namespace BcLineBreak
                             }
                             else
                             {
-                                _keep.Add(_curve);
                                 _changed = true;
                                 // Kept pieces are new objects and must be added to the current
                                 // space before the commit.
@@ -380,8 +375,7 @@ namespace BcLineBreak
 
             SelectionFilter _selectionFilter = new SelectionFilter(_filterValues);
 
-            PromptSelectionResult _selResult = _ed.SelectFence(_fencePoints, _selectionFilter);
-            return _selResult;
+            return _ed.SelectFence(_fencePoints, _selectionFilter);
         }
     }
 }
