@@ -108,7 +108,7 @@ namespace BcLineBreak
                 _breakCurveIds = _resCross.dtToObjectIdCollection();
                 if (_breakCurveIds.Count > 0)
                 {
-                    // The picked crossing line lies on its own fence, so it is removed to stop it
+                    // The picked grid line lies on its own fence, so it is removed to stop it
                     // being cut against itself.
                     if (_breakCurveIds.Contains(_polyId))
                         _breakCurveIds.Remove(_polyId);
@@ -120,7 +120,7 @@ namespace BcLineBreak
                 BlockTableRecord _currentSpace = mInitialize._db.dtGetCurrentSpace(_tr);
 
                 ObjectIdCollection _Rasterkurven = new ObjectIdCollection();
-                // The crossing line is the only curve every other curve is checked against.
+                // The grid line is the only curve every other curve is checked against.
                 _Rasterkurven.Add(_polyId);
 
                 foreach (ObjectId _id in _breakCurveIds)
